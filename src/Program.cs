@@ -22,9 +22,9 @@ internal static class Program{
  static string FolderId(string s){using(var h=SHA256.Create())return BitConverter.ToString(h.ComputeHash(Encoding.UTF8.GetBytes(s.ToLowerInvariant()))).Replace("-","").Substring(0,16);}
  /// <summary>
  /// The per-user file wins over the desktop-settings.json shipped beside the program; a file
- /// holding only null yields defaults, and parse errors reach Main.
+ /// holding only null yields defaults (Mono's JavaScriptSerializer rejects a bare null), and parse errors reach Main.
  /// </summary>
- internal static Settings Load(){var file=File.Exists(UserConfig)?UserConfig:Path.Combine(Base,"desktop-settings.json");if(!File.Exists(file))return new Settings();return new JavaScriptSerializer().Deserialize<Settings>(File.ReadAllText(file))??new Settings();}
+ internal static Settings Load(){var file=File.Exists(UserConfig)?UserConfig:Path.Combine(Base,"desktop-settings.json");if(!File.Exists(file))return new Settings();var text=File.ReadAllText(file);return text.Trim()=="null"?new Settings():new JavaScriptSerializer().Deserialize<Settings>(text)??new Settings();}
  internal static void Save(Settings s){Directory.CreateDirectory(ProfileRoot);File.WriteAllText(UserConfig,new JavaScriptSerializer().Serialize(s));}
  [STAThread] static void Main(string[] args){Application.EnableVisualStyles();Application.SetCompatibleTextRenderingDefault(false);Settings config;try{config=Load();}catch(Exception){MessageBox.Show("The desktop settings file is invalid. Enter your organisation's URLs again.","Land & Deed Management");config=new Settings();}
  // Exits 0 when both URLs pass, 2 otherwise, without showing the setup dialog.
