@@ -16,7 +16,7 @@ public class OfficeWindowTests : Isolated {
  static void Press(Form w, string text) => Bar(w).Items.Cast<ToolStripItem>().Single(i => i.Text == text).PerformClick();
 
  [Fact] public void OpensTheOfficeUrlInTheProfileFolder() { var w = Open(); Assert.StartsWith("/office ", Web(w).Text); Assert.True(Directory.Exists(Path.Combine(Program.ProfileRoot, "WebView2"))); }
- [Fact] public void AClosedPortEndsInCouldNotLoad() { server.Close(); var w = Open(false); Until(() => Status(w) != "Starting…"); Assert.Equal("Could not load: CannotConnect", Status(w)); }
+ [Fact] public void AClosedPortEndsInCouldNotLoad() { server.Close(); var w = Open(false); Until(() => Status(w) == "Could not load: CannotConnect"); }
  [Fact] public void ToolbarLoadsTheAdminPanelAndReloads() {
   var w = Open(); Press(w, "Admin Panel"); Until(() => Web(w).Text.StartsWith("/admin ")); var first = Web(w).Text;
   Press(w, "Reload"); Until(() => Web(w).Text != first); Assert.StartsWith("/admin ", Web(w).Text); Press(w, "Office"); Until(() => Web(w).Text.StartsWith("/office "));
@@ -27,12 +27,12 @@ public class OfficeWindowTests : Isolated {
   Assert.Equal("New office", w.Text); Assert.Equal(root + "new", Program.Load().AppUrl); Until(() => Web(w).Text.StartsWith("/new "));
  }
  [Fact] public void TheGuardBlocksUnsupportedUrlsButNotAbout() {
-  var w = Open(); Web(w).CoreWebView2.Navigate("about:blank"); Assert.NotEqual("Blocked unsupported URL", Status(w));
-  Web(w).CoreWebView2.Navigate("http://office.invalid/"); Assert.Equal("Blocked unsupported URL", Status(w));
+  var w = Open(); var page = Web(w).Text; Web(w).CoreWebView2.Navigate("http://office.invalid/"); Assert.Equal("Blocked unsupported URL", Status(w));
+  Press(w, "Reload"); Until(() => Web(w).Text != page && Status(w) == Ready); Web(w).CoreWebView2.Navigate("about:blank"); Assert.NotEqual("Blocked unsupported URL", Status(w));
  }
  [Fact] public void ANewWindowRequestOpensAnOfficeWindowWithThePage() {
   var w = Open(); var request = Web(w).CoreWebView2.OpenWindow(root + "popup"); Until(() => request.IsCompleted);
-  var child = Application.OpenForms.OfType<OfficeWindow>().Single(f => f != w); Until(() => Web(child).Text.StartsWith("/popup ")); Assert.Equal(Ready, Status(child));
+  var child = Application.OpenForms.OfType<OfficeWindow>().Single(f => f != w); Until(() => Web(child).Text == "/popup 2"); Assert.Equal(Ready, Status(child));
  }
  [Fact] public void WithoutARuntimeTheStatusSaysSoAndAMessageShows() {
   File.WriteAllText(Program.ProfileRoot = Path.Combine(Dir, "not-a-folder"), ""); var told = false;
