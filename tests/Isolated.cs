@@ -14,6 +14,7 @@ public abstract class Isolated : IDisposable {
  protected static void Until(Func<bool> done) { var end = DateTime.Now.AddSeconds(20); while (!done() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(5); } Assert.True(done()); }
  /// Acts on the next modal form (a dialog or a message box) from inside its own loop.
  protected static void OnDialog(Action<Form> act) { var t = new System.Windows.Forms.Timer { Interval = 50 }; t.Tick += (o, e) => { var f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Modal && x.Visible); if (f != null) { t.Dispose(); act(f); } }; t.Start(); }
+ protected static void Fill(Form f, string app, string controller, string title) { var boxes = f.Controls.OfType<TextBox>().ToArray(); boxes[0].Text = app; boxes[1].Text = controller; boxes[2].Text = title; }
  protected static void Click(Form f, string text) => f.Controls.OfType<Button>().Single(b => b.Text == text).PerformClick();
 }
 }

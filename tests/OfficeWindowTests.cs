@@ -23,7 +23,7 @@ public class OfficeWindowTests : Isolated {
  }
  [Fact] public void OrganisationSetupSavesRetitlesAndLoadsTheNewOffice() {
   var w = Open(); OnDialog(d => Click(d, "Cancel")); Press(w, "Organisation Setup"); Assert.Equal("Office", w.Text); Assert.False(File.Exists(Program.UserConfig));
-  OnDialog(d => { var boxes = d.Controls.OfType<TextBox>().ToArray(); boxes[0].Text = root + "new"; boxes[2].Text = "New office"; Click(d, "Save and Open"); }); Press(w, "Organisation Setup");
+  OnDialog(d => { Fill(d, root + "new", root + "admin", "New office"); Click(d, "Save and Open"); }); Press(w, "Organisation Setup");
   Assert.Equal("New office", w.Text); Assert.Equal(root + "new", Program.Load().AppUrl); Until(() => Web(w).Text.StartsWith("/new "));
  }
  [Fact] public void TheGuardBlocksUnsupportedUrlsButNotAbout() {

@@ -25,7 +25,7 @@ public class StartupTests : Isolated {
   File.WriteAllText(Program.UserConfig, "{bad"); Assert.ThrowsAny<Exception>(() => Program.Load());
  }
 
- static Setup Filled(string app, string controller, string title) { var setup = new Setup(new Settings()); setup.Show(); var boxes = setup.Controls.OfType<TextBox>().ToArray(); boxes[0].Text = app; boxes[1].Text = controller; boxes[2].Text = title; return setup; }
+ static Setup Filled(string app, string controller, string title) { var setup = new Setup(new Settings()); setup.Show(); Fill(setup, app, controller, title); return setup; }
  [Fact] public void SetupSaveTrimsTheUrlsAndRestoresTheDefaultTitle() {
   var setup = Filled(" https://office.example/ ", "http://localhost:8080/admin\t", "  "); Click(setup, "Save and Open");
   Assert.Equal(DialogResult.OK, setup.DialogResult); Assert.Equal("https://office.example/", setup.Value.AppUrl); Assert.Equal("http://localhost:8080/admin", setup.Value.ControllerUrl); Assert.Equal(new Settings().WindowTitle, setup.Value.WindowTitle);
