@@ -35,7 +35,7 @@ internal static class Program{
 internal sealed class Setup:Form{
  internal Settings Value; TextBox app=new TextBox(),controller=new TextBox(),title=new TextBox();
  internal Setup(Settings s){Text="Land & Deed Management — Organisation Setup";ClientSize=new Size(570,285);FormBorderStyle=FormBorderStyle.FixedDialog;MaximizeBox=MinimizeBox=false;StartPosition=FormStartPosition.CenterScreen;
-  Label l=new Label{Text="Enter the URLs of YOUR hosted office and access-control panel.",AutoSize=true,Location=new Point(20,18)};Controls.Add(l);
+  Controls.Add(new Label{Text="Enter the URLs of YOUR hosted office and access-control panel.",AutoSize=true,Location=new Point(20,18)});
   AddField("Office HTTPS URL",app,55,s.AppUrl);AddField("Admin Panel HTTPS URL",controller,110,s.ControllerUrl);AddField("Window title",title,165,s.WindowTitle);
   var save=new Button{Text="Save and Open",Location=new Point(330,235),Size=new Size(130,30)};var cancel=new Button{Text="Cancel",Location=new Point(470,235),Size=new Size(80,30),DialogResult=DialogResult.Cancel};
   // The trimmed text is both validated and stored; a blank title falls back to the default.
