@@ -52,7 +52,7 @@ internal sealed class OfficeWindow:Form{
  internal OfficeWindow(Settings s):this(s,null,false){}OfficeWindow(Settings s,CoreWebView2Environment environment,bool isPopup){config=s;env=environment;popup=isPopup;Text=s.WindowTitle;Width=1280;Height=850;MinimumSize=new Size(850,600);StartPosition=FormStartPosition.CenterScreen;
  string icon=Path.Combine(Program.Base,"land-deed.ico");if(File.Exists(icon))Icon=new Icon(icon);AddButton("Office",()=>Navigate(config.AppUrl));AddButton("Admin Panel",()=>Navigate(config.ControllerUrl));AddButton("Reload",()=>{if(web.CoreWebView2!=null)web.CoreWebView2.Reload();});AddButton("Organisation Setup",()=>{using(var setup=new Setup(config))if(setup.ShowDialog(this)==DialogResult.OK){config=setup.Value;Program.Save(config);Text=config.WindowTitle;Navigate(config.AppUrl);}});bar.Items.Add(new ToolStripSeparator());bar.Items.Add(status);bar.Dock=DockStyle.Top;web.Dock=DockStyle.Fill;Controls.Add(web);Controls.Add(bar);Shown+=async(o,e)=>{if(!popup)await Start();};FormClosed+=(o,e)=>web.Dispose();}
  void AddButton(string text,Action action){var b=new ToolStripButton(text);b.Click+=(o,e)=>action();bar.Items.Add(b);}
- async System.Threading.Tasks.Task Initialize(){if(env==null)env=await CoreWebView2Environment.CreateAsync(null,Path.Combine(Program.ProfileRoot,"WebView2"),null);await web.EnsureCoreWebView2Async(env);web.CoreWebView2.Settings.AreHostObjectsAllowed=false;web.CoreWebView2.NavigationStarting+=Start;web.CoreWebView2.NavigationCompleted+=Done;web.CoreWebView2.NewWindowRequested+=New;}
+ async System.Threading.Tasks.Task Initialize(){if(env==null)env=await CoreWebView2Environment.CreateAsync(null,Path.Combine(Program.ProfileRoot,"WebView2"),null);await web.EnsureCoreWebView2Async(env);web.CoreWebView2.Settings.AreHostObjectsAllowed=false;web.CoreWebView2.NavigationStarting+=Guard;web.CoreWebView2.NavigationCompleted+=Done;web.CoreWebView2.NewWindowRequested+=New;}
  /// <summary>
  /// Navigate does nothing before the browser is ready or for a URL that fails ValidUrl.
  /// </summary>
@@ -60,7 +60,7 @@ internal sealed class OfficeWindow:Form{
  /// <summary>
  /// about and blob would fail ValidUrl but are let through.
  /// </summary>
- void Start(object o,CoreWebView2NavigationStartingEventArgs e){Uri u;if(Uri.TryCreate(e.Uri,UriKind.Absolute,out u)&&u.Scheme!="about"&&u.Scheme!="blob"&&!Settings.ValidUrl(e.Uri)){e.Cancel=true;status.Text="Blocked unsupported URL";}}void Done(object o,CoreWebView2NavigationCompletedEventArgs e){status.Text=e.IsSuccess?"Ready — records in this desktop profile":"Could not load: "+e.WebErrorStatus;}
+ void Guard(object o,CoreWebView2NavigationStartingEventArgs e){Uri u;if(Uri.TryCreate(e.Uri,UriKind.Absolute,out u)&&u.Scheme!="about"&&u.Scheme!="blob"&&!Settings.ValidUrl(e.Uri)){e.Cancel=true;status.Text="Blocked unsupported URL";}}void Done(object o,CoreWebView2NavigationCompletedEventArgs e){status.Text=e.IsSuccess?"Ready — records in this desktop profile":"Could not load: "+e.WebErrorStatus;}
  /// <summary>
  /// The deferral holds the request open across the await; NewWindow must be set before it
  /// completes. Handled stays true on failure.
